@@ -165,6 +165,7 @@ namespace SubBeamLayout
             else
             {
                 edges = edges.Where(l => SubBeamGeoUtilities.CalCulateIncludedAngle(l.UnitTangent, EdgeDirec) <= 1).ToList();
+                edges.Sort((x, y) => IsX ? x.FromX.CompareTo(y.FromX) : x.FromY.CompareTo(y.FromY));
                 subLines = DivideAndDrawLines(edges);
             }
             return subLines;
