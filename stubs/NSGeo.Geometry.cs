@@ -30,7 +30,7 @@ namespace NSGeo.Geometry
         /// <summary>Vectors within one degree of each other are parallel.</summary>
         static readonly double ParallelCos = Math.Cos(Math.PI / 180);
 
-        public double X, Y, Z;
+        internal double X, Y, Z;
 
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public Vector3d(Vector3d other) : this(other.X, other.Y, other.Z) { }
