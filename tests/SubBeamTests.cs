@@ -101,6 +101,35 @@ namespace Tests
         }
 
         [Fact]
+        public void ASubBeamMovedOntoAJointEndsOnASlantedEdge()
+        {
+            NSModel model = Models.Frame(true, 0);
+            model.AddSlab(0, 0, 0, 6000, 0, 8000, 9000, 0, 9000);
+            var joints = new List<NSJoint> { new NSJoint(model.StdFloors[0], new Point3d(2000, 5850, 0)) };
+
+            List<Line> lines = Lines(DataDelivery.Run(new SetSubBeamByJointCard(), model, joints, 200, false, 3000).Outputs[1]);
+
+            Line moved = lines.Single(l => l.FromY == 5850);
+            Assert.Equal((0.0, 5850.0), (moved.FromX, moved.FromY));
+            Assert.Equal(7300, moved.To.X, 6);
+            Assert.Equal(5850, moved.To.Y, 6);
+        }
+
+        [Fact]
+        public void ASlabWithNoEdgeAlongTheGridLeavesTheOtherSlabsTheirSubBeams()
+        {
+            NSModel model = Models.Frame(true, 0);
+            model.AddSlab(0, Bay);
+            model.AddSlab(0, 20000, 0, 23000, 1000, 24000, 4000, 22000, 6000, 19000, 5000, 18000, 2000);
+            var joints = new List<NSJoint> { new NSJoint(model.StdFloors[0], new Point3d(1000, 3050, 0)) };
+
+            object[] byJoints = DataDelivery.Run(new SetSubBeamByJointCard(), model, joints, 200, false, 3000).Outputs;
+
+            Assert.Equal(new[] { 3000.0, 6000.0 }, Lines(DataDelivery.Run(new SetSubBeamCard(), model, false, 3000).Outputs[0]).Select(l => l.FromY).OrderBy(v => v));
+            Assert.Equal(new[] { 3000.0, 6000.0 }, Lines(byJoints[1]).Select(l => l.FromY).OrderBy(v => v));
+        }
+
+        [Fact]
         public void JointsGoToTheStoreyAtTheirLevel()
         {
             NSModel model = Models.Frame(true, 0, 4000);

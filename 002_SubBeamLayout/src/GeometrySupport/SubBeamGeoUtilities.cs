@@ -35,7 +35,7 @@ namespace SubBeamLayout
             var angelRad = Math.Acos(sideVec * vec);
             var result = angelRad / Math.PI * 180;
             if (result > 90) { vec *= -1; }
-            var moveVec = (vec - sideVec) * sideLength;
+            var moveVec = (sideVec - vec * (1 / (sideVec * vec))) * sideLength;
             return Transform.Translation(moveVec) * nearPoint;
         }
         internal static bool PointIsInCurve(this Curve l1, ref Point3d point, double tolerance = 1)

@@ -438,6 +438,7 @@ namespace SubBeamLayout
         /// <returns></returns>
         private List<LineCurve> DivideAndDrawLines(List<Line> edges)
         {
+            if (edges.Count == 0) return null;
             double begin = this.isX ? edges[0].FromX : edges[0].FromY;
             double end = this.isX ? edges[edges.Count - 1].FromX : edges[edges.Count - 1].FromY;
             double length = end - begin;
