@@ -95,10 +95,10 @@ namespace SubBeamLayout
             DataContainer<LineCurve> subBeams = new DataContainer<LineCurve>();
             DataContainer<NSStdFloor> stdFloorDc = new DataContainer<NSStdFloor>();
          
-            var joints1 = sbg.SplitFrameBeamsByJoints(joints, out var jts,stds, breps);
+            var stdLinesDic = sbg.SplitFrameBeamsByJoints(joints, out var jts,stds, breps);
             int k = 0;
            
-            foreach (var kvp in joints1)
+            foreach (var kvp in stdLinesDic)
             {
                 Cindex ci = new Cindex(k++);
                 beams.Add(ci, kvp.Value[0]);
