@@ -91,7 +91,7 @@ namespace CaesarJointCard
                     if (caesarJoint.Loads.ContainsKey(caseIds[i]))
                     {
                         var load = caesarJoint.Loads[caseIds[i]];
-                        load.LoadCase = (NSLoadCaseDetails)loadCases.Last();
+                        load.LoadCase = loadCases.Last();
                         loads.Add(load);
                     }
                     else

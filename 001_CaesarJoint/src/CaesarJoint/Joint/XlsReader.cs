@@ -151,8 +151,7 @@ namespace CaesarExcelReader
                     if (row == null)
                         continue;
                     int currJ = row.FirstCellNum;
-                    object cell = null;
-                    cell = GetValueType(row.GetCell(currJ));
+                    object cell = GetValueType(row.GetCell(currJ));
                     if (cell == null)
                         continue;
                     string[] temp = cell.ToString().Split(new char[] { '(', ')' });

@@ -43,7 +43,7 @@ namespace CaesarJointCard
             string strvalue = "";
             if (!idd.GetDataItem(0, ref strvalue))
                 return;
-            string str = Regex.Replace(strvalue.ToString(), "[^0-9]+", "");//去掉字符串中所有非数字字符
+            string str = Regex.Replace(strvalue, "[^0-9]+", "");//去掉字符串中所有非数字字符
             int result;
             int.TryParse(str, out result);
             idd.SetDataItem(0, result);

@@ -73,8 +73,7 @@ namespace SubBeamLayout
                 //经验公式，设计师要求的
                 if (Spacing < 500.0 && Spacing >= 100.0)
                 {
-                    int a = (int)Spacing / 100 * 10; 
-                    return a;
+                    return (int)Spacing / 100 * 10;
                 }
                 else return MIN_CONSTRURE_MM;
             }
@@ -393,7 +392,6 @@ namespace SubBeamLayout
         private List<LineCurve> DivideAndDrawLines(Line l1, Line l2)
         {
             List<LineCurve> newLines = new List<LineCurve>();
-            Vector3d dir = this.isX ? Vector3d.XAxis : Vector3d.YAxis;
             if (SubBeamGeoUtilities.IsConnectingLines(l1, l2) != Point3d.Unset) return null;
             //不能相连的线才叉
             Line sLine = l1.Length <= l2.Length ? l1 : l2;
@@ -424,7 +422,7 @@ namespace SubBeamLayout
                 {
                     Point3d pk = sLine.PointAtLength(disTance * (i + 1));
                     //到另一边
-                    Point3d js = Transform.ProjectAlong(pl, xy * dir) * pk;
+                    Point3d js = Transform.ProjectAlong(pl, xy * BeamDirec) * pk;
                     newLines.Add(new LineCurve(pk, js));
                 }
             }
